@@ -75,9 +75,8 @@ namespace Service
                 // The list holds every line except exact matches of the given marker, so all
                 // copies of it go at once.
                 list = readFile(model, "Del");
-                // An empty list means nothing would be written back, so deleting the only
-                // remaining marker reports Code "0" and leaves the file unchanged.
-                if (list != null && list.Count > 0)
+                // An empty list empties the file, so the only remaining marker can be deleted.
+                if (list != null)
                 {
                     for (int i = 0; i < list.Count; i++)
                     {
@@ -119,7 +118,7 @@ namespace Service
                     if (strReadType == "Add" || strReadType == "Del")
                     {
                         // Add and Del read nothing unless all three fields are set, so the list
-                        // stays empty and the callers report Code "0".
+                        // is null and the callers report Code "0".
                         if (!string.IsNullOrEmpty(model.PlaceType) && !string.IsNullOrEmpty(model.Latitude) && !string.IsNullOrEmpty(model.Longitude))
                         {
                             strAddLine = model.PlaceType + ";" + model.Latitude + ";" + model.Longitude;
@@ -186,6 +185,10 @@ namespace Service
                                 list = null;
                             }
                         }
+                    }
+                    else
+                    {
+                        list = null;
                     }
                 }
                 catch (Exception ex)

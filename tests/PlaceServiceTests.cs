@@ -46,6 +46,17 @@ public class PlaceServiceTests
         Assert.Equal("B;25.2;121.6\nC;25.3;121.7\n", File.ReadAllText(Markers(site)).Replace("\r\n", "\n"));
     }
 
+    [Fact]
+    public void DelPlaceOfTheLastMarkerEmptiesTheFileButAnEmptyFieldChangesNothing()
+    {
+        string site = Site("A;25.1;121.5\nA;25.1;121.5\n");
+        Assert.Equal("1\n", Run(site, "del", "A", "25.1", "121.5"));
+        Assert.Equal("", File.ReadAllText(Markers(site)));
+        site = Site("A;25.1;121.5\n");
+        Assert.Equal("0\nA;25.1;121.5\n", Run(site, "del", "", "25.1", "121.5"));
+        Assert.Equal("A;25.1;121.5\n", File.ReadAllText(Markers(site)));
+    }
+
     [Theory]
     [InlineData("A", "25.1")]
     [InlineData("", "25.3")]
