@@ -4,6 +4,7 @@ using Model;
 using Service.Interface;
 
 using System.IO;
+using System.Threading;
 using System.Web;
 using System.Configuration;
 namespace Service
@@ -15,10 +16,14 @@ namespace Service
     /// </summary>
     public class PlaceService : IPlaceService
     {
+        // Requests of one application share the file, so each job holds this lock from its read
+        // to its write.
+        private static readonly object fileLock = new object();
         public List<PlaceModel> GetPlaces()
         {
             List<Model.PlaceModel> list = new List<PlaceModel>();
             string strFilePath = ConfigurationManager.AppSettings["MarkersFile"];  //讀取檔案路徑
+            Monitor.Enter(fileLock);
             try
             {
                 // Returns null when the file does not exist, so callers must check for null as
@@ -30,6 +35,10 @@ namespace Service
                 list = null;
                 throw ex;
             }
+            finally
+            {
+                Monitor.Exit(fileLock);
+            }
             return list;
         }
         public ReturnResult AddPlace(PlaceModel model)
@@ -37,6 +46,7 @@ namespace Service
             Model.ReturnResult returnResult = new ReturnResult();
             List<Model.PlaceModel> list = new List<PlaceModel>();
             string lineAdd = string.Empty;
+            Monitor.Enter(fileLock);
             try
             {
                 // readFile returns null for a duplicate, a missing file or an empty field, and a
@@ -62,6 +72,10 @@ namespace Service
                 returnResult.Msg = ex.ToString();
                 throw ex;
             }
+            finally
+            {
+                Monitor.Exit(fileLock);
+            }
             return returnResult;
         }
         public ReturnResult DelPlace(PlaceModel model)
@@ -70,6 +84,7 @@ namespace Service
             List<Model.PlaceModel> list = new List<PlaceModel>();
 
             string lineAdd = string.Empty;
+            Monitor.Enter(fileLock);
             try
             {
                 // The list holds every line except exact matches of the given marker, so all
@@ -96,6 +111,10 @@ namespace Service
                 returnResult.Code = "0";
                 returnResult.Msg = ex.ToString();
                 throw ex;
+            }
+            finally
+            {
+                Monitor.Exit(fileLock);
             }
             return returnResult;
         }
