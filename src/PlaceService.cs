@@ -22,7 +22,6 @@ namespace Service
         public List<PlaceModel> GetPlaces()
         {
             List<Model.PlaceModel> list = new List<PlaceModel>();
-            string strFilePath = ConfigurationManager.AppSettings["MarkersFile"];  //讀取檔案路徑
             Monitor.Enter(fileLock);
             try
             {
@@ -240,7 +239,7 @@ namespace Service
             {
                 streamWriter.Write(lineAdd);
                 returnResult.Code = "1";
-                returnResult.Msg = ""; ;
+                returnResult.Msg = "";
             }
             catch(Exception ex)
             {
