@@ -228,13 +228,13 @@ namespace Service
         /// <summary>
         /// 寫檔
         /// </summary>
-        private ReturnResult writeFile(string lineAdd, bool blNoCovert)
+        private ReturnResult writeFile(string lineAdd, bool blAppend)
         {
             Model.ReturnResult returnResult = new ReturnResult();
             string strFilePath = ConfigurationManager.AppSettings["MarkersFile"];  //讀取檔案路徑
             // True appends and false truncates; the writer opens before the try, so an open
             // failure is not caught below.
-            StreamWriter streamWriter = new StreamWriter(HttpContext.Current.Server.MapPath(strFilePath), blNoCovert);
+            StreamWriter streamWriter = new StreamWriter(HttpContext.Current.Server.MapPath(strFilePath), blAppend);
             try
             {
                 streamWriter.Write(lineAdd);
